@@ -373,20 +373,20 @@ namespace AvoidAndAStar
 
         /// <summary>
         /// Returns the current mouse ray at the time the mouse states are polled.
-        /// Ray origin is the unprojected Z=1 point.
+        /// Ray origin is the unprojected Z=0 point, on the near plane.
         /// </summary>
         /// <returns>Polled mouse ray.</returns>
         Ray GetMouseRay ()
         {
             Vector3 nearSource, farSource;
             Viewport viewport = GraphicsDevice.Viewport;
-            nearSource = viewport.Unproject (new Vector3 (currentMouseState.X, currentMouseState.Y, 1.0f), 
+            nearSource = viewport.Unproject (new Vector3 (currentMouseState.X, currentMouseState.Y, 0.0f), 
                                                camera.ProjectionMatrix, camera.ViewMatrix, Matrix.Identity);
             
-            farSource = GraphicsDevice.Viewport.Unproject (new Vector3 (currentMouseState.X, currentMouseState.Y, 0.0f),                                                   
+            farSource = GraphicsDevice.Viewport.Unproject (new Vector3 (currentMouseState.X, currentMouseState.Y, 1.0f),                                                   
                                                 camera.ProjectionMatrix, camera.ViewMatrix, Matrix.Identity);
-            // The ray starts at the point unprojected at depth 1 and points toward the one at
-            // depth 0.
+            // The ray starts on the near plane and points away from the camera, so above the
+            // horizon it misses the ground.
             return new Ray (nearSource, Vector3.Normalize (farSource - nearSource));
         }
 

@@ -1,0 +1,14 @@
+namespace AvoidAndAStar
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            Game1 game = new Game1();
+            game.Run();
+        }
+    }
+}
