@@ -87,7 +87,13 @@ namespace AvoidAndAStar.Tests
         public void AvoidSteersSidewaysAwayFromAnObstacleAheadOnly()
         {
             SteeringEntity unit = LoadUnit();
+            Assert.Equal(unit.Position, unit.BoundingSphere.Center);
             unit.SteeringBehavior.AddObstacle(new Vector3(100, 0, 60), 20);
+            Assert.Equal(Vector3.Zero, unit.SteeringBehavior.Avoid());
+
+            // At full speed, one 10 clear of the unit's sphere, to the side, is in reach but missed.
+            unit.Velocity = new Vector3(0, 0, 2);
+            unit.SteeringBehavior.AddObstacle(new Vector3(100 + unit.BoundingSphere.Radius + 30, 0, 110), 20);
             Assert.Equal(Vector3.Zero, unit.SteeringBehavior.Avoid());
 
             // Ahead and a little to +X: the force points to -X.

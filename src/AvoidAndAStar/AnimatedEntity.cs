@@ -99,8 +99,6 @@ namespace AvoidAndAStar
             if(renderBoundingSphere)
             {
                
-                // The sphere centre follows position only while it is being drawn; otherwise it
-                // stays where CreateFromPoints left it.
                 boundingSphere.Center = position;
                 BoundingRenderer.Render(boundingSphere, Game.GraphicsDevice, view, projection, Color.Red);
             }
@@ -119,6 +117,7 @@ namespace AvoidAndAStar
 
             // Scale, then rotate, then translate, in XNA row-vector order.
             worldMatrix = scalingMatrix * rotationMatrix * translationMatrix;
+            boundingSphere.Center = position;
 
             animController.Update(gameTime.ElapsedGameTime, true, worldMatrix);
         }

@@ -15,6 +15,7 @@ namespace AvoidAndAStar
         BasicEffect effect;
         int mNumGridPrimitives;
         VertexBuffer gridVB;
+        VertexDeclaration vertexDeclaration;
 
         /// <summary>
         /// Length of the reference axis in model space.
@@ -40,7 +41,7 @@ namespace AvoidAndAStar
         public void DrawAxis(Matrix viewMatrix, Matrix projectionMatrix)
         {
             // Put our vertex buffer into the device stream
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            device.VertexDeclaration = vertexDeclaration;
             // The stride must match VertexPositionColor, the type both buffers were filled with.
             device.Vertices[0].SetSource(vertexBuffer, 0, VertexPositionColor.SizeInBytes);
 
@@ -68,7 +69,7 @@ namespace AvoidAndAStar
         public void DrawGrid(Matrix viewMatrix, Matrix projectionMatrix)
         {
             // Put our vertex buffer into the device stream.
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            device.VertexDeclaration = vertexDeclaration;
             device.Vertices[0].SetSource(gridVB, 0, VertexPositionColor.SizeInBytes);
 
             // Update the world/view/projection matrices used in the effect.
@@ -103,6 +104,7 @@ namespace AvoidAndAStar
             // unlit.
             effect.LightingEnabled = false;
             effect.VertexColorEnabled = true;
+            vertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
 
             CreateAxis();
             // 128 by 128 cells of 20 units give a 2560-unit square running from -1280 to 1280 on X
@@ -258,6 +260,16 @@ namespace AvoidAndAStar
                 vertexBuffer.Dispose();
                 // Nulling the field lets a second UnloadContent call skip the dispose.
                 vertexBuffer = null;
+            }
+            if (null != gridVB)
+            {
+                gridVB.Dispose();
+                gridVB = null;
+            }
+            if (null != vertexDeclaration)
+            {
+                vertexDeclaration.Dispose();
+                vertexDeclaration = null;
             }
             if (null != effect)
             {

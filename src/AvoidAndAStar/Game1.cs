@@ -315,9 +315,9 @@ namespace AvoidAndAStar
                 else {
                     // This branch needs a non-null LockedTarget, which the if above ensures.
                     float targetDistance = Vector3.Distance (tank.LockedTarget.Position, tank.Position);
-                    // A locked target is kept until it is more than 200 units away. Then the lock
-                    // clears, and a new search runs on the next draw.
-                    if (targetDistance > tankRange) {
+                    // A locked target is kept until it is more than 200 units away or has left the
+                    // game. Then the lock clears, and a new search runs on the next draw.
+                    if (targetDistance > tankRange || !entities.Contains (tank.LockedTarget)) {
                         tank.LockedTarget = null;
                     }
                 }

@@ -203,7 +203,7 @@ namespace AvoidAndAStar
                 if (obstacles[i].tag)
                 {
 
-                    Matrix matInv = Matrix.Invert(entity.WorldMatrix) * entity.UniformScale;
+                    Matrix matInv = Matrix.Invert(entity.WorldMatrix);
                     Vector3 posToLocal = Vector3.Transform(obstacles[i].sphere.Center, matInv);
                     posToLocal *= entity.UniformScale;
                    
@@ -317,7 +317,7 @@ namespace AvoidAndAStar
 
             // When the evader is ahead and heading almost straight at the agent (within about 18
             // degrees), it is chased directly without prediction.
-            if (Vector3.Dot(toEvader, evader.Forward) > 0 && (relativeHeading < -0.95))  //acos(0.95)=18 degs
+            if (Vector3.Dot(toEvader, entity.Forward) > 0 && (relativeHeading < -0.95))  //acos(0.95)=18 degs
             {
                 return Seek(evader.Position);
             }

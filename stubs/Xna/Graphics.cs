@@ -166,11 +166,12 @@ namespace Microsoft.Xna.Framework.Graphics
     {
     }
 
-    public class VertexDeclaration
+    public class VertexDeclaration : GraphicsResource
     {
         VertexElement[] elements;
 
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
+            : base(0)
         {
             this.elements = elements;
         }
