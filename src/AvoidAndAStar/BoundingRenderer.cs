@@ -12,6 +12,7 @@ namespace AvoidAndAStar
         const int segments = 24;
 
         static BasicEffect effect;
+        static VertexDeclaration vertexDeclaration;
 
         /// <summary>
         /// Draws the sphere as three circles of its radius, one around each axis.
@@ -41,8 +42,9 @@ namespace AvoidAndAStar
                 effect = new BasicEffect(device, null);
                 effect.LightingEnabled = false;
                 effect.VertexColorEnabled = true;
+                vertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
             }
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            device.VertexDeclaration = vertexDeclaration;
             effect.World = Matrix.Identity;
             effect.View = view;
             effect.Projection = projection;
