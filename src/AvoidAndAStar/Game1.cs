@@ -153,19 +153,18 @@ namespace AvoidAndAStar
             Ray mouseRay = GetMouseRay ();
             // Ground plane y = 0, with its normal pointing up.
             Plane plane = new Plane (new Vector3 (0, 1, 0), 0);
-            float? d1 = 0f;
+            float? groundDistance = mouseRay.Intersects (plane);
             
-            d1 = mouseRay.Intersects (plane);
-            
-            // Only the release-to-press edge counts, so holding the button places one obstacle. d1
-            // has no value when the ray misses the ground plane, and then nothing is placed.
+            // Only the release-to-press edge counts, so holding the button places one obstacle.
+            // groundDistance has no value when the ray misses the ground plane, and then nothing
+            // is placed.
             if (prevMouseState.LeftButton == ButtonState.Released && 
                 currentMouseState.LeftButton == ButtonState.Pressed &&
-                d1.HasValue) {
-                Vector3 aG;
+                groundDistance.HasValue) {
+                Vector3 groundPoint;
                 //  Process the left mouse click when the left button is pressed.
-                aG = mouseRay.Position + (mouseRay.Direction * (float)d1);
-                AddObstacle (aG);
+                groundPoint = mouseRay.Position + (mouseRay.Direction * (float)groundDistance);
+                AddObstacle (groundPoint);
             }
 
             //  Show/hide visual aids.
