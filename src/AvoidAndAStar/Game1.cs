@@ -288,9 +288,6 @@ namespace AvoidAndAStar
                 //  Range at which a tank will see a target.
                 float tankRange = 200;
 
-                // Set but not read after the search.
-                Vector3 targetDestination = Vector3.Zero;
-
                 //  Tank hasn't locked on a target so try to find one.
                 if (tank.LockedTarget == null) {
                     Entity closestTarget = null;
@@ -301,7 +298,6 @@ namespace AvoidAndAStar
                             // Shrinking the range to each hit's distance makes the loop keep the
                             // closest entity within 200, not the last one found.
                             tankRange = targetDistance;
-                            targetDestination = e.Position;
                             closestTarget = e;
                         }
                     }
@@ -502,24 +498,24 @@ namespace AvoidAndAStar
         void SpawnSteeringUnit ()
         {
             //  Create AI unit.
-            Entity se = new SteeringEntity (this);
+            SteeringEntity se = new SteeringEntity (this);
             se.Position = GetRandomOrigin ();
             se.Scale = Vector3.One * 0.4f;
             se.UniformScale = 0.4f;
             se.LoadContent ("EnemyBeast");
             //  Set destination, and turn seek and avoid behaviors on.
-            (se as SteeringEntity).SteeringBehavior.Destination = DESTINATION;
-            (se as SteeringEntity).SteeringBehavior.SeekOn ();
-            (se as SteeringEntity).SteeringBehavior.AvoidOn ();
+            se.SteeringBehavior.Destination = DESTINATION;
+            se.SteeringBehavior.SeekOn ();
+            se.SteeringBehavior.AvoidOn ();
             //  Show visual aids.
-            (se as SteeringEntity).RenderBoundingSphere = drawVisualAids;
+            se.RenderBoundingSphere = drawVisualAids;
 
             // New units start with every obstacle placed so far, matching the units that received
             // them in AddObstacle.
             if (sphereObstacles != null) {
                 //  Add all existing obstacles to the AI unit.
                 foreach (BoundingSphere bs in sphereObstacles) {
-                    (se as SteeringEntity).SteeringBehavior.AddObstacle (bs.Center, bs.Radius);
+                    se.SteeringBehavior.AddObstacle (bs.Center, bs.Radius);
                 }
             }
             entities.Add (se);
@@ -529,15 +525,14 @@ namespace AvoidAndAStar
         {
             // The A* entity needs the graph, so it can only be built after Initialize has set
             // graph up.
-            Entity se = new AStarEntity (this, graph);
-            se.UniformScale = 2f;
-            se.Scale = Vector3.One * se.UniformScale;
-            se.Position = GetRandomOrigin ();
-            se.LoadContent ("PlayerMarine");
-            Vector3 target = DESTINATION;
-            ((AStarEntity)se).Goto (target, true);
-            ((AStarEntity)se).RenderBoundingSphere = drawVisualAids;
-            entities.Add (se);
+            AStarEntity ae = new AStarEntity (this, graph);
+            ae.UniformScale = 2f;
+            ae.Scale = Vector3.One * ae.UniformScale;
+            ae.Position = GetRandomOrigin ();
+            ae.LoadContent ("PlayerMarine");
+            ae.Goto (DESTINATION, true);
+            ae.RenderBoundingSphere = drawVisualAids;
+            entities.Add (ae);
         }
 
         /// <summary>
