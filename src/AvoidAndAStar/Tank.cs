@@ -220,7 +220,7 @@ namespace AvoidAndAStar
                 // the two positions coincide Normalize yields NaN.
                 Vector3 projectileInitialVelocity = (LockedTarget.Position - Position);
                 projectileInitialVelocity.Normalize();
-                UpdateExplosions(gameTime, projectileStartPosition, projectileInitialVelocity);
+                FireProjectiles(gameTime, projectileStartPosition, projectileInitialVelocity);
             }
 
 
@@ -235,9 +235,9 @@ namespace AvoidAndAStar
         }
 
         /// <summary>
-        /// Despite its name this spawns projectiles; the timer runs only while a target is locked.
+        /// Fires a projectile once a second; the timer runs only while a target is locked.
         /// </summary>
-        void UpdateExplosions(GameTime gameTime, Vector3 position, Vector3 direction)
+        void FireProjectiles(GameTime gameTime, Vector3 position, Vector3 direction)
         {
             timeToNextProjectile -= gameTime.ElapsedGameTime;
 
