@@ -187,10 +187,8 @@ namespace AvoidAndAStar
             verts[prim++] = new VertexPositionColor(new Vector3(numCols * unitSize, 0.0f, length), Color.White);
 
             // Offset them so the origin is at the centre.
-            for (int i = 0; i < ((numRows + numCols) * 2) + 4; i++)
+            for (int i = 0; i < numVerts; i++)
             {
-                // The loop bound equals numVerts, so every vertex, including those of the closing
-                // lines, is shifted exactly once.
                 Matrix translationMatrix = Matrix.CreateTranslation(origin);
                 Vector3 pos = verts[i].Position;
 
