@@ -291,7 +291,7 @@ namespace AvoidAndAStar
             if (dist > 500) // always stop short of the target by 500 
             {
                 //given a certain force
-                float speed = dist / ((float)decelerationTweaker * 0.3f);
+                float speed = dist / (decelerationTweaker * 0.3f);
 
                 // make sure the velocity requested does not exceed max speed
                 speed = (speed > entity.MaxSpeed) ? entity.MaxSpeed : speed;
