@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace AvoidAndAStar
 {
     /// <summary>
-    /// Draws bounding spheres as lines.
+    /// Draws bounding spheres, and the graph's links, as lines.
     /// </summary>
     static class BoundingRenderer
     {
@@ -36,7 +36,14 @@ namespace AvoidAndAStar
                 vertices[v++] = new VertexPositionColor(sphere.Center + new Vector3(0, cos1, sin1), color);
                 vertices[v++] = new VertexPositionColor(sphere.Center + new Vector3(0, cos2, sin2), color);
             }
+            DrawLines(device, vertices, view, projection);
+        }
 
+        /// <summary>
+        /// Draws each pair of vertices as a line in its vertex colour, unlit.
+        /// </summary>
+        public static void DrawLines(GraphicsDevice device, VertexPositionColor[] vertices, Matrix view, Matrix projection)
+        {
             if (effect == null)
             {
                 effect = new BasicEffect(device, null);
@@ -53,7 +60,7 @@ namespace AvoidAndAStar
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                device.DrawUserPrimitives(PrimitiveType.LineList, vertices, 0, segments * 3);
+                device.DrawUserPrimitives(PrimitiveType.LineList, vertices, 0, vertices.Length / 2);
                 pass.End();
             }
             effect.End();

@@ -18,8 +18,6 @@ namespace AvoidAndAStar
         int scale = 20;
         MapTile[,] tiles = new MapTile[size, size];
 
-        BasicEffect effect;
-        VertexDeclaration vertexDeclaration;
         VertexPositionColor[] links;
 
         public Graph(Game game)
@@ -43,11 +41,6 @@ namespace AvoidAndAStar
                     tiles[x, y] = new MapTile(x, y);
             }
             UpdatePathFinding(new Point(size / 2, size / 2), new Point(size, size));
-
-            effect = new BasicEffect(game.GraphicsDevice, null);
-            effect.LightingEnabled = false;
-            effect.VertexColorEnabled = true;
-            vertexDeclaration = new VertexDeclaration(game.GraphicsDevice, VertexPositionColor.VertexElements);
             CreateGraph();
         }
 
@@ -184,20 +177,7 @@ namespace AvoidAndAStar
 
         public void Draw(Matrix view, Matrix projection)
         {
-            GraphicsDevice device = game.GraphicsDevice;
-            device.VertexDeclaration = vertexDeclaration;
-            effect.World = Matrix.Identity;
-            effect.View = view;
-            effect.Projection = projection;
-
-            effect.Begin();
-            foreach (EffectPass pass in effect.CurrentTechnique.Passes)
-            {
-                pass.Begin();
-                device.DrawUserPrimitives(PrimitiveType.LineList, links, 0, links.Length / 2);
-                pass.End();
-            }
-            effect.End();
+            BoundingRenderer.DrawLines(game.GraphicsDevice, links, view, projection);
         }
     }
 }
